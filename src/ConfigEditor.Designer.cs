@@ -41,6 +41,8 @@ namespace SyvoNex
             this.txtDnsServers = new TextBox();
             this.lblTcpPingTargets = new Label();
             this.txtTcpPingTargets = new TextBox();
+            this.lblMtuTestTargets = new Label();
+            this.txtMtuTestTargets = new TextBox();
             this.lblPingTimeout = new Label();
             this.numPingTimeout = new NumericUpDown();
             this.lblTraceRouteMaxHops = new Label();
@@ -128,6 +130,23 @@ namespace SyvoNex
             this.txtTcpPingTargets.ScrollBars = ScrollBars.Vertical;
             this.txtTcpPingTargets.Size = new Size(300, 60);
             this.txtTcpPingTargets.TabIndex = 3;
+            // 
+            // lblMtuTestTargets
+            // 
+            this.lblMtuTestTargets.Location = new Point(12, 287);
+            this.lblMtuTestTargets.Name = "lblMtuTestTargets";
+            this.lblMtuTestTargets.Size = new Size(170, 20);
+            this.lblMtuTestTargets.Text = "MTU Test Targets:";
+            // 
+            // txtMtuTestTargets
+            // 
+            this.txtMtuTestTargets.AcceptsReturn = true;
+            this.txtMtuTestTargets.Location = new Point(190, 284);
+            this.txtMtuTestTargets.Multiline = true;
+            this.txtMtuTestTargets.Name = "txtMtuTestTargets";
+            this.txtMtuTestTargets.ScrollBars = ScrollBars.Vertical;
+            this.txtMtuTestTargets.Size = new Size(300, 60);
+            this.txtMtuTestTargets.TabIndex = 4;
             // 
             // lblPingTimeout
             // 
@@ -242,6 +261,8 @@ namespace SyvoNex
             this.Controls.Add(this.txtDnsServers);
             this.Controls.Add(this.lblTcpPingTargets);
             this.Controls.Add(this.txtTcpPingTargets);
+            this.Controls.Add(this.lblMtuTestTargets);
+            this.Controls.Add(this.txtMtuTestTargets);
             this.Controls.Add(this.lblPingTimeout);
             this.Controls.Add(this.numPingTimeout);
             this.Controls.Add(this.lblTraceRouteMaxHops);
@@ -280,6 +301,8 @@ namespace SyvoNex
         private TextBox txtDnsServers;
         private Label lblTcpPingTargets;
         private TextBox txtTcpPingTargets;
+        private Label lblMtuTestTargets;
+        private TextBox txtMtuTestTargets;
         private Label lblPingTimeout;
         private NumericUpDown numPingTimeout;
         private Label lblTraceRouteMaxHops;

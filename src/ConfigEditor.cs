@@ -26,6 +26,7 @@ namespace SyvoNex
             txtTraceRouteHosts.Lines = _config.TraceRouteHosts;
             txtDnsServers.Lines = _config.DnsServers;
             txtTcpPingTargets.Lines = _config.TcpPingTargets;
+            txtMtuTestTargets.Lines = _config.MtuTestTargets;
             numPingTimeout.Value = _config.PingTimeout;
             numTraceRouteMaxHops.Value = _config.TraceRouteMaxHops;
             numDnsTimeout.Value = _config.DnsTimeout;
@@ -40,6 +41,7 @@ namespace SyvoNex
             _config.TraceRouteHosts = GetEntries(txtTraceRouteHosts);
             _config.DnsServers = GetEntries(txtDnsServers);
             _config.TcpPingTargets = GetEntries(txtTcpPingTargets);
+            _config.MtuTestTargets = GetEntries(txtMtuTestTargets);
             _config.PingTimeout = (int)numPingTimeout.Value;
             _config.TraceRouteMaxHops = (int)numTraceRouteMaxHops.Value;
             _config.DnsTimeout = (int)numDnsTimeout.Value;

@@ -791,6 +791,10 @@ namespace SyvoNex
                     try
                     {
                         _config = new AppConfig(openFileDialog.FileName);
+                        _logger.Configure(_config.LogDirectory, _config.LogFileName, _config.EnableDetailedLogging);
+                        _networkDiagnostics = new NetworkDiagnostics(_config);
+                        _tcpPingService = new TcpPingService(_config);
+                        _mtuService = new MtuService(_config);
                         _logger.LogInfo($"Configuration loaded from: {openFileDialog.FileName}");
                     }
                     catch (Exception ex)
@@ -814,7 +818,7 @@ namespace SyvoNex
                 {
                     try
                     {
-                        _config.SaveConfiguration();
+                        _config.SaveConfiguration(saveFileDialog.FileName);
                         _logger.LogInfo($"Configuration saved to: {saveFileDialog.FileName}");
                     }
                     catch (Exception ex)

@@ -81,7 +81,7 @@ namespace SyvoNex.Services
                 }
 
                 // Test to multiple targets for better accuracy
-                var testTargets = new[] { gateway, "8.8.8.8", "1.1.1.1", "mtu-target.example" };
+                var testTargets = new[] { gateway }.Concat(_config.MtuTestTargets).ToArray();
                 
                 // MTU sizes to test (from largest to smallest)
                 var mtuSizes = new[] { 

@@ -232,7 +232,7 @@ namespace SyvoNex.Services
         public async Task<TraceRouteResult[]> RunTraceRouteDiagnosticsAsync(CancellationToken cancellationToken = default)
         {
             _logger.LogInfo("Running traceroute diagnostics");
-            return await _traceRouteService.TraceRouteAllConfiguredHostsAsync();
+            return await _traceRouteService.TraceRouteAllConfiguredHostsAsync(cancellationToken);
         }
 
         /// <summary>

@@ -28,6 +28,9 @@ namespace SyvoNex.Configuration
         // TCP ping targets (host:port)
         public string[] TcpPingTargets { get; set; } = { "tcp-target.example:80", "tcp-target.example:443" };
 
+        // MTU test targets, tried after the interface's gateway
+        public string[] MtuTestTargets { get; set; } = { "8.8.8.8", "1.1.1.1", "mtu-target.example" };
+
         public AppConfig()
         {
             _configFilePath = Path.Combine(Application.StartupPath, "config.xml");
@@ -87,6 +90,7 @@ namespace SyvoNex.Configuration
             AddConfigValue("LogFileName", LogFileName);
             AddConfigValue("EnableDetailedLogging", EnableDetailedLogging.ToString());
             AddConfigSection("TcpPingTargets", TcpPingTargets);
+            AddConfigSection("MtuTestTargets", MtuTestTargets);
 
             SaveConfiguration();
         }
@@ -112,6 +116,7 @@ namespace SyvoNex.Configuration
                 LogFileName = GetStringValue("LogFileName", "syvonex.log");
                 EnableDetailedLogging = GetBoolValue("EnableDetailedLogging", true);
                 TcpPingTargets = GetStringArray("TcpPingTargets", new string[] { "tcp-target.example:80", "tcp-target.example:443" });
+                MtuTestTargets = GetStringArray("MtuTestTargets", new string[] { "8.8.8.8", "1.1.1.1", "mtu-target.example" });
             }
             catch (Exception)
             {
@@ -140,6 +145,7 @@ namespace SyvoNex.Configuration
                 UpdateConfigValue("LogFileName", LogFileName);
                 UpdateConfigValue("EnableDetailedLogging", EnableDetailedLogging.ToString());
                 UpdateConfigSection("TcpPingTargets", TcpPingTargets);
+                UpdateConfigSection("MtuTestTargets", MtuTestTargets);
 
                 // Ensure directory exists
                 string directory = Path.GetDirectoryName(_configFilePath);
@@ -155,6 +161,15 @@ namespace SyvoNex.Configuration
             {
                 throw;
             }
+        }
+
+        /// <summary>
+        /// Save to the given file and keep it as the configuration's file from now on (Save As).
+        /// </summary>
+        public void SaveConfiguration(string configFilePath)
+        {
+            _configFilePath = configFilePath;
+            SaveConfiguration();
         }
 
         public void ReloadConfiguration()

@@ -1,0 +1,28 @@
+using System;
+using System.IO;
+using System.Threading;
+using System.Threading.Tasks;
+using SyvoNex.Configuration;
+using SyvoNex.Services;
+using Xunit;
+
+namespace SyvoNex.Tests
+{
+    public class NetworkDiagnosticsTests
+    {
+        [Fact]
+        public async Task StopCancelsTraceRoute()
+        {
+            var config = new AppConfig(Path.Combine(TestSupport.NewTempDir(), "config.xml"));
+            config.TraceRouteHosts = new[] { "127.0.0.1" };
+            var diagnostics = new NetworkDiagnostics(config);
+            using (var stop = new CancellationTokenSource())
+            {
+                stop.Cancel();
+
+                await Assert.ThrowsAnyAsync<OperationCanceledException>(
+                    () => diagnostics.RunTraceRouteDiagnosticsAsync(stop.Token));
+            }
+        }
+    }
+}
