@@ -222,7 +222,7 @@ namespace SyvoNex.Services
                             {
                                 Address = ip.Address.ToString(),
                                 SubnetMask = ip.IPv4Mask?.ToString(),
-                                PrefixLength = ip.PrefixLength
+                                PrefixLength = ip.GetPrefixLength()
                             });
                         }
                     }

@@ -311,7 +311,7 @@ namespace SyvoNex.Services
                     {
                         if (ip.Address.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork)
                         {
-                            sb.AppendLine($"  IPv4: {ip.Address}/{ip.PrefixLength}");
+                            sb.AppendLine($"  IPv4: {ip.Address}/{ip.GetPrefixLength()}");
                         }
                     }
                     

@@ -168,7 +168,7 @@ namespace SyvoNex.Services
                             {
                                 Address = ipAddress.Address.ToString(),
                                 SubnetMask = ipAddress.IPv4Mask?.ToString(),
-                                PrefixLength = ipAddress.PrefixLength
+                                PrefixLength = ipAddress.GetPrefixLength()
                             });
                         }
                     }
@@ -181,7 +181,7 @@ namespace SyvoNex.Services
                             interfaceInfo.Ipv6Addresses.Add(new IpAddressInfo
                             {
                                 Address = ipAddress.Address.ToString(),
-                                PrefixLength = ipAddress.PrefixLength
+                                PrefixLength = ipAddress.GetPrefixLength()
                             });
                         }
                     }
