@@ -24,5 +24,21 @@ namespace SyvoNex.Tests
                     () => diagnostics.RunTraceRouteDiagnosticsAsync(stop.Token));
             }
         }
+
+        [Fact]
+        public async Task StopEndsStartAllAsCancelled()
+        {
+            var diagnostics = new NetworkDiagnostics(new AppConfig(Path.Combine(TestSupport.NewTempDir(), "config.xml")));
+            using (var stop = new CancellationTokenSource())
+            {
+                stop.Cancel();
+
+                var result = await diagnostics.RunAllDiagnosticsAsync(stop.Token);
+
+                Assert.False(result.Success);
+                Assert.Equal("Operation was cancelled by user", result.ErrorMessage);
+                Assert.Empty(result.PingResults);
+            }
+        }
     }
 }

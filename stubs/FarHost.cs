@@ -1,0 +1,78 @@
+// Stand-in for the outside world of the test lab (runs in knet-far, 203.0.113.1; started by netlab.sh).
+// It answers the servers the diagnostics contact there:
+//  - STUN binding requests on UDP 3478 and 19302: a binding response (0x0101) with the request's
+//    transaction id and a MAPPED-ADDRESS holding the address and port the request came from.
+//  - HTTP on TCP 80: every request, origin-form or proxy-form, gets 200 and a small body naming it.
+// Nothing listens on 443, so a connection there is refused.
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+
+static class FarHost
+{
+    static void Main()
+    {
+        foreach (int port in new[] { 3478, 19302 })
+        {
+            var udp = new UdpClient(new IPEndPoint(IPAddress.Any, port));
+            new Thread(() => ServeStun(udp)) { IsBackground = true }.Start();
+        }
+
+        var http = new TcpListener(IPAddress.Any, 80);
+        http.Start();
+        Console.WriteLine("ready");
+        while (true)
+        {
+            TcpClient client = http.AcceptTcpClient();
+            new Thread(() => ServeHttp(client)) { IsBackground = true }.Start();
+        }
+    }
+
+    static void ServeStun(UdpClient udp)
+    {
+        while (true)
+        {
+            var from = new IPEndPoint(IPAddress.Any, 0);
+            byte[] request = udp.Receive(ref from);
+            // A binding request: type 0x0001 and the magic cookie 0x2112A442.
+            if (request.Length < 20 || request[0] != 0x00 || request[1] != 0x01 ||
+                request[4] != 0x21 || request[5] != 0x12 || request[6] != 0xA4 || request[7] != 0x42)
+                continue;
+
+            var response = new byte[32];
+            response[0] = 0x01; response[1] = 0x01;          // binding response
+            response[3] = 12;                                // attributes' length
+            Array.Copy(request, 4, response, 4, 16);         // magic cookie and transaction id
+            response[21] = 0x01; response[23] = 8;           // MAPPED-ADDRESS, length 8
+            response[25] = 0x01;                             // IPv4
+            response[26] = (byte)(from.Port >> 8); response[27] = (byte)from.Port;
+            Array.Copy(from.Address.MapToIPv4().GetAddressBytes(), 0, response, 28, 4);
+            udp.Send(response, response.Length, from);
+        }
+    }
+
+    static void ServeHttp(TcpClient client)
+    {
+        using (client)
+        {
+            try
+            {
+                NetworkStream stream = client.GetStream();
+                var reader = new StreamReader(stream, Encoding.ASCII);
+                string requestLine = reader.ReadLine() ?? "";
+                while (!string.IsNullOrEmpty(reader.ReadLine())) { }
+
+                byte[] body = Encoding.ASCII.GetBytes("<html><body>knet-far answered: " + WebUtility.HtmlEncode(requestLine) + "</body></html>\n");
+                byte[] head = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Type: text/html\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n");
+                stream.Write(head, 0, head.Length);
+                stream.Write(body, 0, body.Length);
+            }
+            catch (IOException)
+            {
+            }
+        }
+    }
+}
