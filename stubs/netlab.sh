@@ -19,13 +19,12 @@ fi
 stubs=$(cd "$(dirname "${BASH_SOURCE[0]}")" && pwd)
 root=$(dirname "$stubs")
 work=/tmp/knet-lab
-far_pid=
 made_drivers=
 
 cleanup() {
-    [ -n "$far_pid" ] && kill "$far_pid" 2>/dev/null
     [ -n "$made_drivers" ] && rm -rf drivers
     for ns in knet-app knet-gw knet-far; do
+        ip netns pids "$ns" 2>/dev/null | xargs -r kill 2>/dev/null || true
         ip netns del "$ns" 2>/dev/null || true
     done
     rm -rf /etc/netns/knet-app
@@ -72,7 +71,6 @@ echo "nameserver 203.0.113.1" > /etc/netns/knet-app/resolv.conf
 # The outside-world stand-in.
 mcs -nologo -out:"$work/FarHost.exe" "$stubs/FarHost.cs"
 ip netns exec knet-far mono "$work/FarHost.exe" > "$work/farhost.log" 2>&1 &
-far_pid=$!
 for _ in $(seq 50); do
     grep -q ready "$work/farhost.log" 2>/dev/null && break
     sleep 0.1
