@@ -130,7 +130,7 @@ namespace SyvoNex.Tests
         [Fact]
         public async Task StunServersAnswerWithTheLabAddressAsPublicIp()
         {
-            TestSupport.LabConfig();
+            TestSupport.RequireLab();
 
             var stun = await new StunService().PerformStunAnalysisAsync();
 
@@ -172,7 +172,7 @@ namespace SyvoNex.Tests
         [Fact]
         public async Task DiagnosticLogsFallBackFromSmtpToTheClipboard()
         {
-            TestSupport.LabConfig();
+            TestSupport.RequireLab();
             string logDirectory = TestSupport.NewTempDir();
             Logger.Instance.Configure(logDirectory, "syvonex.log", true);
             Logger.Instance.LogInfo("a line for the report");

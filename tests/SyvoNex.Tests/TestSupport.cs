@@ -21,16 +21,20 @@ namespace SyvoNex.Tests
         }
 
         /// <summary>
-        /// The lab's settings (a copy of stubs/config.xml). Fails outside stubs/netlab.sh, before anything is sent:
-        /// the lab's hosts are only there inside it.
+        /// Fails outside stubs/netlab.sh, before anything is sent: the lab's hosts are only there inside it.
         /// </summary>
-        public static AppConfig LabConfig()
+        public static void RequireLab()
         {
             bool inLab = NetworkInterface.GetAllNetworkInterfaces()
                 .SelectMany(ni => ni.GetIPProperties().UnicastAddresses)
                 .Any(a => a.Address.ToString() == "198.51.100.2");
             Assert.True(inLab, "This test talks to the lab's hosts: run it inside stubs/netlab.sh.");
+        }
 
+        /// <summary>The lab's settings: a copy of stubs/config.xml, in the lab.</summary>
+        public static AppConfig LabConfig()
+        {
+            RequireLab();
             string root = AppDomain.CurrentDomain.BaseDirectory;
             while (!File.Exists(Path.Combine(root, "SyvoNex.sln")))
             {
