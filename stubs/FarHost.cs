@@ -3,17 +3,21 @@
 //  - STUN binding requests on UDP 3478 and 19302: a binding response (0x0101) with the request's
 //    transaction id and a MAPPED-ADDRESS holding the address and port the request came from.
 //  - HTTP on TCP 80: every request, origin-form or proxy-form, gets 200 and a small body naming it.
-// Nothing listens on 443, so a connection there is refused.
+//  - HTTPS on TCP 443 (api.ipify.org): every request gets 200 and, as plain text, the address the
+//    connection came from. The certificate is the PKCS#12 file (empty password) named by args[0].
 using System;
 using System.IO;
 using System.Net;
+using System.Net.Security;
 using System.Net.Sockets;
+using System.Security.Authentication;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Threading;
 
 static class FarHost
 {
-    static void Main()
+    static void Main(string[] args)
     {
         foreach (int port in new[] { 3478, 19302 })
         {
@@ -21,14 +25,24 @@ static class FarHost
             new Thread(() => ServeStun(udp)) { IsBackground = true }.Start();
         }
 
-        var http = new TcpListener(IPAddress.Any, 80);
-        http.Start();
+        Listen(80, null);
+        Listen(443, new X509Certificate2(args[0], ""));
         Console.WriteLine("ready");
-        while (true)
+        Thread.Sleep(Timeout.Infinite);
+    }
+
+    static void Listen(int port, X509Certificate2 certificate)
+    {
+        var listener = new TcpListener(IPAddress.Any, port);
+        listener.Start();
+        new Thread(() =>
         {
-            TcpClient client = http.AcceptTcpClient();
-            new Thread(() => ServeHttp(client)) { IsBackground = true }.Start();
-        }
+            while (true)
+            {
+                TcpClient client = listener.AcceptTcpClient();
+                new Thread(() => ServeHttp(client, certificate)) { IsBackground = true }.Start();
+            }
+        }) { IsBackground = true }.Start();
     }
 
     static void ServeStun(UdpClient udp)
@@ -54,23 +68,36 @@ static class FarHost
         }
     }
 
-    static void ServeHttp(TcpClient client)
+    // Plain HTTP when certificate is null, else HTTPS with it.
+    static void ServeHttp(TcpClient client, X509Certificate2 certificate)
     {
         using (client)
         {
             try
             {
-                NetworkStream stream = client.GetStream();
+                Stream stream = client.GetStream();
+                if (certificate != null)
+                {
+                    var tls = new SslStream(stream);
+                    tls.AuthenticateAsServer(certificate);
+                    stream = tls;
+                }
                 var reader = new StreamReader(stream, Encoding.ASCII);
                 string requestLine = reader.ReadLine() ?? "";
                 while (!string.IsNullOrEmpty(reader.ReadLine())) { }
 
-                byte[] body = Encoding.ASCII.GetBytes("<html><body>knet-far answered: " + WebUtility.HtmlEncode(requestLine) + "</body></html>\n");
-                byte[] head = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Type: text/html\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n");
+                string caller = ((IPEndPoint)client.Client.RemoteEndPoint).Address.MapToIPv4().ToString();
+                byte[] body = Encoding.ASCII.GetBytes(certificate != null ? caller
+                    : "<html><body>knet-far answered: " + WebUtility.HtmlEncode(requestLine) + "</body></html>\n");
+                string contentType = certificate != null ? "text/plain" : "text/html";
+                byte[] head = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Type: " + contentType + "\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n");
                 stream.Write(head, 0, head.Length);
                 stream.Write(body, 0, body.Length);
             }
             catch (IOException)
+            {
+            }
+            catch (AuthenticationException)
             {
             }
         }

@@ -5,7 +5,8 @@
 #   knet-gw   198.51.100.1 <-> 203.0.113.254, forwarding: the router
 #   knet-far  203.0.113.1, default route via 203.0.113.254: the outside world (FarHost.cs)
 # In knet-app every name the program contacts resolves to 203.0.113.1 and the DNS server is
-# 203.0.113.1; stubs/bin (ipconfig, explorer.exe stand-ins) comes first on PATH; and CMD runs in
+# 203.0.113.1; stubs/bin (ipconfig, explorer.exe stand-ins) comes first on PATH; Mono trusts a fresh
+# certificate for FarHost's api.ipify.org (a store of the lab's own, through XDG_CONFIG_HOME); and CMD runs in
 # the caller's working directory (also in KNET_LAB_DIR), where drivers/etc/hosts is made to be the
 # lab's hosts file (Mono gives ConnectivityService an empty system folder, so it reads that relative path).
 # Usage (as root): stubs/netlab.sh CMD [ARG...]    Exit code: CMD's.
@@ -68,9 +69,18 @@ cat > /etc/netns/knet-app/hosts <<EOF
 EOF
 echo "nameserver 203.0.113.1" > /etc/netns/knet-app/resolv.conf
 
+# A fresh certificate for FarHost's HTTPS, trusted only by CMD, never by the machine's own store.
+# Mono reads PKCS#12 with these older ciphers only.
+rm -rf "$work/config"
+openssl req -x509 -newkey rsa:2048 -nodes -days 2 -subj /CN=api.ipify.org -addext subjectAltName=DNS:api.ipify.org \
+    -keyout "$work/key.pem" -out "$work/cert.pem" 2>/dev/null
+openssl pkcs12 -export -in "$work/cert.pem" -inkey "$work/key.pem" -out "$work/farhost.p12" -passout pass: \
+    -keypbe PBE-SHA1-3DES -certpbe PBE-SHA1-3DES -macalg sha1
+XDG_CONFIG_HOME="$work/config" cert-sync --quiet --user "$work/cert.pem"
+
 # The outside-world stand-in.
 mcs -nologo -out:"$work/FarHost.exe" "$stubs/FarHost.cs"
-ip netns exec knet-far mono "$work/FarHost.exe" > "$work/farhost.log" 2>&1 &
+ip netns exec knet-far mono "$work/FarHost.exe" "$work/farhost.p12" > "$work/farhost.log" 2>&1 &
 for _ in $(seq 50); do
     grep -q ready "$work/farhost.log" 2>/dev/null && break
     sleep 0.1
@@ -85,7 +95,7 @@ fi
 
 set +e
 ip netns exec knet-app env -u http_proxy -u https_proxy -u HTTP_PROXY -u HTTPS_PROXY -u no_proxy -u NO_PROXY \
-    PATH="$stubs/bin:$PATH" KNET_LAB_DIR="$PWD" DOTNET_CLI_TELEMETRY_OPTOUT=1 DOTNET_NOLOGO=1 "$@"
+    PATH="$stubs/bin:$PATH" XDG_CONFIG_HOME="$work/config" KNET_LAB_DIR="$PWD" DOTNET_CLI_TELEMETRY_OPTOUT=1 DOTNET_NOLOGO=1 "$@"
 status=$?
 set -e
 exit "$status"

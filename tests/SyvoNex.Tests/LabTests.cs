@@ -138,7 +138,7 @@ namespace SyvoNex.Tests
             Assert.All(stun.StunTests, t => Assert.True(t.Success, t.Server + ": " + t.ErrorMessage));
             Assert.Equal("198.51.100.2", stun.PublicIpAddress);
             Assert.Equal("No NAT - Direct Internet Connection", stun.NatType);
-            Assert.Equal("Unknown", stun.PublicIpWebService);
+            Assert.Equal("198.51.100.2", stun.PublicIpWebService);
         }
 
         [Fact]
@@ -183,7 +183,7 @@ namespace SyvoNex.Tests
                 if (dialog == null) return;
                 fillSmtpDialog.Stop();
                 TestSupport.Find<TextBox>(dialog, "txtServer").Text = "tcp-target.example";
-                TestSupport.Find<NumericUpDown>(dialog, "numPort").Value = 443;
+                TestSupport.Find<NumericUpDown>(dialog, "numPort").Value = 81;
                 TestSupport.Find<TextBox>(dialog, "txtUsername").Text = "ops@lab.example";
                 TestSupport.Find<Button>(dialog, "btnOK").PerformClick();
             };
@@ -214,7 +214,7 @@ namespace SyvoNex.Tests
             Assert.True((await diagnostics.RunCustomTraceRouteAsync("google.com")).Success);
             await diagnostics.StartContinuousPingAsync("203.0.113.1", 2, pings.Add);
             await tcp.StartContinuousTcpPingAsync("tcp-target.example", 80, 2, tcpPings.Add);
-            var ports = await tcp.TestServicePortsAsync("tcp-target.example", new[] { 80, 443 });
+            var ports = await tcp.TestServicePortsAsync("tcp-target.example", new[] { 80, 81 });
 
             Assert.Equal(new[] { true, true }, pings.Select(p => p.Success));
             Assert.Equal(new[] { true, true }, tcpPings.Select(p => p.Success));
