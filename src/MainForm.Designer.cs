@@ -245,9 +245,9 @@ namespace SyvoNex
             // 
             // panelMain
             // 
-            this.panelMain.Controls.Add(this.panelButtons);
-            this.panelMain.Controls.Add(this.panelSpacer);
             this.panelMain.Controls.Add(this.panelLog);
+            this.panelMain.Controls.Add(this.panelSpacer);
+            this.panelMain.Controls.Add(this.panelButtons);
             this.panelMain.Dock = DockStyle.Fill;
             this.panelMain.Location = new Point(0, 24);
             this.panelMain.Name = "panelMain";
@@ -480,7 +480,7 @@ namespace SyvoNex
             // 
             this.AutoScaleDimensions = new SizeF(6F, 13F);
             this.AutoScaleMode = AutoScaleMode.Font;
-            this.ClientSize = new Size(1200, 772);
+            this.ClientSize = new Size(1420, 772);
             this.Controls.Add(this.panelMain);
             this.Controls.Add(this.statusStrip1);
             this.Controls.Add(this.menuStrip1);
