@@ -5,8 +5,12 @@
 //  - HTTP on TCP 80: every request, origin-form or proxy-form, gets 200 and a small body naming it.
 //  - HTTPS on TCP 443 (api.ipify.org): every request gets 200 and, as plain text, the address the
 //    connection came from. The certificate is the PKCS#12 file (empty password) named by args[0].
+//  - DNS on UDP 53: an A query for a name in the hosts file named by args[1] gets its addresses from
+//    there; a name not in it gets NXDOMAIN.
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Security;
 using System.Net.Sockets;
@@ -24,6 +28,9 @@ static class FarHost
             var udp = new UdpClient(new IPEndPoint(IPAddress.Any, port));
             new Thread(() => ServeStun(udp)) { IsBackground = true }.Start();
         }
+
+        var dns = new UdpClient(new IPEndPoint(IPAddress.Any, 53));
+        new Thread(() => ServeDns(dns, args[1])) { IsBackground = true }.Start();
 
         Listen(80, null);
         Listen(443, new X509Certificate2(args[0], ""));
@@ -65,6 +72,44 @@ static class FarHost
             response[26] = (byte)(from.Port >> 8); response[27] = (byte)from.Port;
             Array.Copy(from.Address.MapToIPv4().GetAddressBytes(), 0, response, 28, 4);
             udp.Send(response, response.Length, from);
+        }
+    }
+
+    static void ServeDns(UdpClient udp, string hostsFile)
+    {
+        while (true)
+        {
+            var from = new IPEndPoint(IPAddress.Any, 0);
+            byte[] query = udp.Receive(ref from);
+            // The question (one): the name's labels, its closing zero, then type and class.
+            var labels = new List<string>();
+            int end = 12;
+            while (end < query.Length && query[end] != 0)
+            {
+                labels.Add(Encoding.ASCII.GetString(query, end + 1, Math.Min(query[end], query.Length - end - 1)));
+                end += query[end] + 1;
+            }
+            end += 5;
+            if (end > query.Length) continue;
+
+            string name = string.Join(".", labels);
+            var entries = File.ReadAllLines(hostsFile).Select(line => line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries))
+                .Where(fields => fields.Length > 1 && fields.Skip(1).Contains(name, StringComparer.OrdinalIgnoreCase)).ToList();
+            bool isA = query[end - 4] == 0 && query[end - 3] == 1;
+            var answers = isA ? entries.Select(fields => IPAddress.Parse(fields[0]).GetAddressBytes()).ToList() : new List<byte[]>();
+
+            var response = new List<byte>(query.Take(end));
+            response[2] = (byte)(0x84 | (query[2] & 0x79));            // a response, authoritative; opcode and RD kept
+            response[3] = (byte)(entries.Count == 0 ? 0x83 : 0x80);     // recursion available; NXDOMAIN for an unknown name
+            response[6] = 0; response[7] = (byte)answers.Count;
+            response[8] = response[9] = response[10] = response[11] = 0;
+            foreach (byte[] address in answers)
+            {
+                // The question's name (a pointer to offset 12), A, IN, a TTL of 60 s, 4 bytes of address.
+                response.AddRange(new byte[] { 0xC0, 12, 0, 1, 0, 1, 0, 0, 0, 60, 0, 4 });
+                response.AddRange(address);
+            }
+            udp.Send(response.ToArray(), response.Count, from);
         }
     }
 

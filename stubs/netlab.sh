@@ -80,7 +80,7 @@ XDG_CONFIG_HOME="$work/config" cert-sync --quiet --user "$work/cert.pem"
 
 # The outside-world stand-in.
 mcs -nologo -out:"$work/FarHost.exe" "$stubs/FarHost.cs"
-ip netns exec knet-far mono "$work/FarHost.exe" "$work/farhost.p12" > "$work/farhost.log" 2>&1 &
+ip netns exec knet-far mono "$work/FarHost.exe" "$work/farhost.p12" /etc/netns/knet-app/hosts > "$work/farhost.log" 2>&1 &
 for _ in $(seq 50); do
     grep -q ready "$work/farhost.log" 2>/dev/null && break
     sleep 0.1

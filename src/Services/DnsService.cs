@@ -4,6 +4,7 @@ using System.Linq;
 using System.Net;
 using System.Net.NetworkInformation;
 using System.Threading.Tasks;
+using DnsClient;
 using SyvoNex.Configuration;
 
 namespace SyvoNex.Services
@@ -138,8 +139,9 @@ namespace SyvoNex.Services
                         TestHostname = "google.com"
                     };
 
-                    // Test forward resolution
-                    var addresses = await Dns.GetHostAddressesAsync(test.TestHostname);
+                    // Test forward resolution, asking this server itself
+                    var lookup = new LookupClient(new LookupClientOptions(IPAddress.Parse(dnsServer)) { Timeout = TimeSpan.FromMilliseconds(_config.DnsTimeout) });
+                    var addresses = (await lookup.QueryAsync(test.TestHostname, QueryType.A)).Answers.ARecords().Select(a => a.Address).ToArray();
                     test.ForwardResolutionSuccess = addresses.Length > 0;
                     test.ResolvedAddresses = addresses.Select(ip => ip.ToString()).ToList();
 
@@ -148,7 +150,7 @@ namespace SyvoNex.Services
                     {
                         try
                         {
-                            var hostEntry = await Dns.GetHostEntryAsync(addresses[0]);
+                            var hostEntry = await lookup.GetHostEntryAsync(addresses[0]);
                             test.ReverseResolutionSuccess = !string.IsNullOrEmpty(hostEntry.HostName);
                             test.ReverseResolvedName = hostEntry.HostName;
                         }

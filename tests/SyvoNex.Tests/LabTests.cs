@@ -43,13 +43,19 @@ namespace SyvoNex.Tests
         [Fact]
         public async Task DnsListsTheLabServerAndResolvesForEachConfiguredServer()
         {
-            var dns = await new NetworkDiagnostics(TestSupport.LabConfig()).RunDnsDiagnosticsAsync();
+            var config = TestSupport.LabConfig();
+            // The gateway serves no DNS: its test fails, whatever the system resolver answers.
+            config.DnsServers = new[] { "203.0.113.1", "198.51.100.1" };
+            config.DnsTimeout = 500;
+
+            var dns = await new NetworkDiagnostics(config).RunDnsDiagnosticsAsync();
 
             Assert.Null(dns.ErrorMessage);
             Assert.Contains(dns.SystemDnsServers, s => s.Address == "203.0.113.1");
-            var test = Assert.Single(dns.DnsResolutionTests);
-            Assert.True(test.ForwardResolutionSuccess);
-            Assert.Equal(new[] { "203.0.113.1" }, test.ResolvedAddresses);
+            Assert.Equal(2, dns.DnsResolutionTests.Count);
+            Assert.True(dns.DnsResolutionTests[0].ForwardResolutionSuccess);
+            Assert.Equal(new[] { "203.0.113.1" }, dns.DnsResolutionTests[0].ResolvedAddresses);
+            Assert.False(dns.DnsResolutionTests[1].ForwardResolutionSuccess);
         }
 
         [Fact]
