@@ -2,7 +2,7 @@
 # The test lab: runs CMD inside a small network of namespaces, so that every address the
 # diagnostics reach is one of the project's own test hosts and nothing leaves this machine.
 #   knet-app  198.51.100.2/24, default gateway 198.51.100.1: where CMD runs
-#   knet-gw   198.51.100.1 <-> 203.0.113.254, forwarding: the router
+#   knet-gw   198.51.100.1 <-> 203.0.113.254, forwarding: the router (MTU 1400 on the far link)
 #   knet-far  203.0.113.1, default route via 203.0.113.254: the outside world (FarHost.cs)
 # In knet-app every name the program contacts resolves to 203.0.113.1 and the DNS server is
 # 203.0.113.1; stubs/bin (ipconfig, explorer.exe stand-ins) comes first on PATH; Mono trusts a fresh
@@ -57,6 +57,9 @@ ip netns exec knet-gw sysctl -qw net.ipv4.icmp_ratelimit=0
 
 ip -n knet-far addr add 203.0.113.1/24 dev eth0
 ip -n knet-far link set eth0 up
+# A path MTU below the app side's 1500, for the MTU Test to find.
+ip -n knet-gw link set far0 mtu 1400
+ip -n knet-far link set eth0 mtu 1400
 ip -n knet-far route add default via 203.0.113.254
 
 # Names and DNS server inside knet-app (ip netns exec mounts these over /etc/hosts and /etc/resolv.conf).

@@ -153,8 +153,8 @@ namespace SyvoNex.Services
                         data[i] = (byte)(i % 256);
                     }
                     
-                    // Send packet with 3 second timeout
-                    var reply = await Task.Run(() => ping.Send(ipAddress, 3000, data));
+                    // Send packet, not to be fragmented, with 3 second timeout
+                    var reply = await Task.Run(() => ping.Send(ipAddress, 3000, data, new PingOptions { DontFragment = true }));
                     return reply.Status == IPStatus.Success;
                 }
             }

@@ -155,9 +155,9 @@ namespace SyvoNex.Tests
             Assert.True(mtu.Success);
             var eth0 = mtu.MtuTests.Single(t => t.InterfaceName == "eth0");
             Assert.True(eth0.Success);
-            Assert.Equal(1500, eth0.MaxWorkingMtu);
+            Assert.Equal(1400, eth0.MaxWorkingMtu);
             Assert.Equal(new[] { "198.51.100.1", "203.0.113.1", "mtu-target.example" }, eth0.TestTargets);
-            Assert.Equal(1500, mtu.OptimalMtu);
+            Assert.Equal(1400, mtu.OptimalMtu);
         }
 
         [Fact]
