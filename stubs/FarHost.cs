@@ -1,7 +1,8 @@
 // Stand-in for the outside world of the test lab (runs in knet-far, 203.0.113.1; started by netlab.sh).
 // It answers the servers the diagnostics contact there:
 //  - STUN binding requests on UDP 3478 and 19302: a binding response (0x0101) with the request's
-//    transaction id and a MAPPED-ADDRESS holding the address and port the request came from.
+//    transaction id and the address and port the request came from: on 3478 as a MAPPED-ADDRESS,
+//    on 19302 as an XOR-MAPPED-ADDRESS only, as modern servers answer.
 //  - HTTP on TCP 80: every request, origin-form or proxy-form, gets 200 and a small body naming it.
 //  - HTTPS on TCP 443 (api.ipify.org): every request gets 200 and, as plain text, the address the
 //    connection came from. The certificate is the PKCS#12 file (empty password) named by args[0].
@@ -26,7 +27,8 @@ static class FarHost
         foreach (int port in new[] { 3478, 19302 })
         {
             var udp = new UdpClient(new IPEndPoint(IPAddress.Any, port));
-            new Thread(() => ServeStun(udp)) { IsBackground = true }.Start();
+            bool xor = port == 19302;
+            new Thread(() => ServeStun(udp, xor)) { IsBackground = true }.Start();
         }
 
         var dns = new UdpClient(new IPEndPoint(IPAddress.Any, 53));
@@ -52,7 +54,7 @@ static class FarHost
         }) { IsBackground = true }.Start();
     }
 
-    static void ServeStun(UdpClient udp)
+    static void ServeStun(UdpClient udp, bool xor)
     {
         while (true)
         {
@@ -67,10 +69,17 @@ static class FarHost
             response[0] = 0x01; response[1] = 0x01;          // binding response
             response[3] = 12;                                // attributes' length
             Array.Copy(request, 4, response, 4, 16);         // magic cookie and transaction id
-            response[21] = 0x01; response[23] = 8;           // MAPPED-ADDRESS, length 8
+            response[21] = (byte)(xor ? 0x20 : 0x01);        // XOR-MAPPED-ADDRESS or MAPPED-ADDRESS
+            response[23] = 8;                                // its length
             response[25] = 0x01;                             // IPv4
             response[26] = (byte)(from.Port >> 8); response[27] = (byte)from.Port;
             Array.Copy(from.Address.MapToIPv4().GetAddressBytes(), 0, response, 28, 4);
+            for (int i = 0; xor && i < 4; i++)
+            {
+                // XORed with the magic cookie: the port with its first two bytes, the address with all four.
+                if (i < 2) response[26 + i] ^= response[4 + i];
+                response[28 + i] ^= response[4 + i];
+            }
             udp.Send(response, response.Length, from);
         }
     }

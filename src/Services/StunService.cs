@@ -34,6 +34,7 @@ namespace SyvoNex.Services
             "stun.1und1.de:3478",
             "stun.gmx.net:3478"
         };
+        private int _localPort; // every server is asked from this one local port, so that their mappings compare
 
         public StunService()
         {
@@ -129,14 +130,15 @@ namespace SyvoNex.Services
                 var host = parts[0];
                 var port = int.Parse(parts[1]);
 
-                using (var client = new UdpClient())
+                using (var client = new UdpClient(_localPort))
                 {
+                    _localPort = ((IPEndPoint)client.Client.LocalEndPoint).Port;
                     client.Client.ReceiveTimeout = 5000;
                     client.Client.SendTimeout = 5000;
                     
                     // Send STUN binding request
                     var request = CreateStunBindingRequest();
-                    var serverEndPoint = new IPEndPoint(Dns.GetHostAddresses(host)[0], port);
+                    var serverEndPoint = new IPEndPoint(Dns.GetHostAddresses(host).First(a => a.AddressFamily == AddressFamily.InterNetwork), port);
                     
                     await client.SendAsync(request, request.Length, serverEndPoint);
                     
@@ -245,6 +247,19 @@ namespace SyvoNex.Services
                             }
                             break;
                             
+                        case 0x0020: // XOR-MAPPED-ADDRESS: port and address XORed with the magic cookie
+                            if (attrLength >= 8 && response[offset + 5] == 0x01)
+                            {
+                                var port = ((response[offset + 6] << 8) | response[offset + 7]) ^ 0x2112;
+                                var ip = new IPAddress(new byte[] 
+                                {
+                                    (byte)(response[offset + 8] ^ 0x21), (byte)(response[offset + 9] ^ 0x12), 
+                                    (byte)(response[offset + 10] ^ 0xA4), (byte)(response[offset + 11] ^ 0x42)
+                                });
+                                result.MappedAddress = new IPEndPoint(ip, port);
+                            }
+                            break;
+                            
                         case 0x0004: // SOURCE-ADDRESS
                             if (attrLength >= 8 && response[offset + 5] == 0x01)
                             {
@@ -338,19 +353,19 @@ namespace SyvoNex.Services
                 return "No NAT - Direct Internet Connection";
             }
             
-            // Check for symmetric NAT (different mapped addresses for different servers)
+            // Check for symmetric NAT (different mapped addresses or ports for different servers)
             var uniqueMappings = successfulTests.Where(t => t.MappedAddress != null)
-                                               .Select(t => t.MappedAddress.Address.ToString())
+                                               .Select(t => t.MappedAddress.ToString())
                                                .Distinct()
                                                .ToList();
             
             if (uniqueMappings.Count == 1)
             {
-                return "Full Cone NAT - Same public IP for all requests";
+                return "Full Cone NAT - Same public IP and port for all requests";
             }
             else if (uniqueMappings.Count > 1)
             {
-                return "Symmetric NAT - Different public IPs for different servers";
+                return "Symmetric NAT - Different public IPs or ports for different servers";
             }
             
             return "Restricted NAT - Limited connectivity";

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -142,9 +143,45 @@ namespace SyvoNex.Tests
 
             Assert.True(stun.Success);
             Assert.All(stun.StunTests, t => Assert.True(t.Success, t.Server + ": " + t.ErrorMessage));
+            // Port 19302 answers with an XOR-MAPPED-ADDRESS only, 3478 with a MAPPED-ADDRESS.
+            Assert.All(stun.StunTests, t => Assert.Equal("198.51.100.2", t.MappedAddress?.Address.ToString()));
             Assert.Equal("198.51.100.2", stun.PublicIpAddress);
             Assert.Equal("No NAT - Direct Internet Connection", stun.NatType);
             Assert.Equal("198.51.100.2", stun.PublicIpWebService);
+        }
+
+        [Fact]
+        public async Task StunTellsAConeNatFromASymmetricNat()
+        {
+            TestSupport.RequireLab();
+
+            // The router keeps the app's UDP port for every server (cone), then picks a random one for each (symmetric).
+            Assert.StartsWith("Full Cone NAT", await NatTypeBehindTheRouter("masquerade"));
+            Assert.StartsWith("Symmetric NAT", await NatTypeBehindTheRouter("masquerade fully-random"));
+        }
+
+        // The STUN analysis while the lab's router translates the app's STUN traffic with this nft statement.
+        private static async Task<string> NatTypeBehindTheRouter(string translation)
+        {
+            OnRouter("add table ip knet-nat; add chain ip knet-nat post { type nat hook postrouting priority 100; }; " +
+                "add rule ip knet-nat post oifname far0 udp dport { 3478, 19302 } " + translation);
+            try
+            {
+                return (await new StunService().PerformStunAnalysisAsync()).NatType;
+            }
+            finally
+            {
+                OnRouter("delete table ip knet-nat");
+            }
+        }
+
+        private static void OnRouter(string nftCommands)
+        {
+            using (var nft = Process.Start(new ProcessStartInfo("ip", "netns exec knet-gw nft \"" + nftCommands + "\"") { UseShellExecute = false }))
+            {
+                nft.WaitForExit();
+                Assert.Equal(0, nft.ExitCode);
+            }
         }
 
         [Fact]
