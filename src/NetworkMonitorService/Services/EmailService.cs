@@ -84,9 +84,20 @@ namespace SyvoNex.Services
                 }
 
                 // Open a pre-filled email via a mailto link
+                var mailtoLink = "mailto:" + recipientEmail + "?subject=" + Uri.EscapeDataString(subject) + "&body=" + Uri.EscapeDataString(content);
+                if (mailtoLink.Length > 2083) // INTERNET_MAX_URL_LENGTH: the shell and mail clients cut longer links
+                {
+                    return new EmailResult
+                    {
+                        Success = false,
+                        Method = "Outlook",
+                        Message = "The report is too long for a mail link"
+                    };
+                }
+
                 var psi = new ProcessStartInfo
                 {
-                    FileName = "mailto:" + recipientEmail + "?subject=" + Uri.EscapeDataString(subject) + "&body=" + Uri.EscapeDataString(content),
+                    FileName = mailtoLink,
                     UseShellExecute = true
                 };
 
@@ -138,16 +149,18 @@ namespace SyvoNex.Services
                     client.EnableSsl = smtpSettings.UseSSL;
                     client.Credentials = new NetworkCredential(smtpSettings.Username, smtpSettings.Password);
 
-                    var message = new MailMessage
+                    using (var message = new MailMessage
                     {
                         From = new MailAddress(smtpSettings.Username),
                         Subject = subject,
                         Body = content,
                         IsBodyHtml = false
-                    };
-                    message.To.Add(recipientEmail);
+                    })
+                    {
+                        message.To.Add(recipientEmail);
 
-                    await client.SendMailAsync(message);
+                        await client.SendMailAsync(message);
+                    }
                 }
 
                 _logger.LogSuccess("Email sent via SMTP successfully");
