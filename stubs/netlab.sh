@@ -6,7 +6,8 @@
 #   knet-far  203.0.113.1, default route via 203.0.113.254: the outside world (FarHost.cs)
 # In knet-app every name the program contacts resolves to 203.0.113.1 and the DNS server is
 # 203.0.113.1; stubs/bin (ipconfig, explorer.exe stand-ins) comes first on PATH; Mono trusts a fresh
-# certificate for FarHost's api.ipify.org (a store of the lab's own, through XDG_CONFIG_HOME); and CMD runs in
+# certificate for FarHost's api.ipify.org (a store of the lab's own, through XDG_CONFIG_HOME); Mono's machine
+# registry is the lab's own too (MONO_REGISTRY_PATH), so tests may set keys in it; and CMD runs in
 # the caller's working directory (also in KNET_LAB_DIR), where drivers/etc/hosts is made to be the
 # lab's hosts file (Mono gives ConnectivityService an empty system folder, so it reads that relative path).
 # Usage (as root): stubs/netlab.sh CMD [ARG...]    Exit code: CMD's.
@@ -74,7 +75,7 @@ echo "nameserver 203.0.113.1" > /etc/netns/knet-app/resolv.conf
 
 # A fresh certificate for FarHost's HTTPS, trusted only by CMD, never by the machine's own store.
 # Mono reads PKCS#12 with these older ciphers only.
-rm -rf "$work/config"
+rm -rf "$work/config" "$work/registry"
 openssl req -x509 -newkey rsa:2048 -nodes -days 2 -subj /CN=api.ipify.org -addext subjectAltName=DNS:api.ipify.org \
     -keyout "$work/key.pem" -out "$work/cert.pem" 2>/dev/null
 openssl pkcs12 -export -in "$work/cert.pem" -inkey "$work/key.pem" -out "$work/farhost.p12" -passout pass: \
@@ -98,7 +99,7 @@ fi
 
 set +e
 ip netns exec knet-app env -u http_proxy -u https_proxy -u HTTP_PROXY -u HTTPS_PROXY -u no_proxy -u NO_PROXY \
-    PATH="$stubs/bin:$PATH" XDG_CONFIG_HOME="$work/config" KNET_LAB_DIR="$PWD" DOTNET_CLI_TELEMETRY_OPTOUT=1 DOTNET_NOLOGO=1 "$@"
+    PATH="$stubs/bin:$PATH" XDG_CONFIG_HOME="$work/config" MONO_REGISTRY_PATH="$work/registry" KNET_LAB_DIR="$PWD" DOTNET_CLI_TELEMETRY_OPTOUT=1 DOTNET_NOLOGO=1 "$@"
 status=$?
 set -e
 exit "$status"

@@ -58,7 +58,7 @@ namespace SyvoNex.Services
                     IsProxyEnabled = proxy != null && !proxy.IsBypassed(new Uri("http://www.google.com")),
                     ProxyAddress = proxy != null ? proxy.GetProxy(new Uri("http://www.google.com"))?.ToString() : null,
                     // Check if proxy bypasses local addresses
-                    BypassList = (proxy != null ? proxy.GetProxy(new Uri("http://localhost"))?.ToString() : null) == "http://localhost"
+                    BypassList = (proxy != null ? proxy.GetProxy(new Uri("http://localhost"))?.ToString() : null) == "http://localhost/"
                         ? "Local addresses bypassed"
                         : "No bypass list"
                 };
@@ -142,7 +142,8 @@ namespace SyvoNex.Services
                         var defaultConnectionSettings = key.GetValue("DefaultConnectionSettings") as byte[];
                         if (defaultConnectionSettings != null && defaultConnectionSettings.Length > 0)
                         {
-                            result.WinHttpProxyConfigured = true;
+                            // Byte 8 holds the connection flags; 0x02 is a named proxy server
+                            result.WinHttpProxyConfigured = defaultConnectionSettings.Length > 8 && (defaultConnectionSettings[8] & 0x02) != 0;
                             result.DefaultConnectionSettings = Convert.ToBase64String(defaultConnectionSettings);
                         }
                     }

@@ -7,6 +7,7 @@ using System.Net;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
+using Microsoft.Win32;
 using SyvoNex.Services;
 using Xunit;
 
@@ -62,11 +63,27 @@ namespace SyvoNex.Tests
         [Fact]
         public async Task ProxyCheckFetchesDirectlyThroughTheStandIn()
         {
-            var proxy = await new NetworkDiagnostics(TestSupport.LabConfig()).RunProxyDiagnosticsAsync();
+            var diagnostics = new NetworkDiagnostics(TestSupport.LabConfig());
+            // The usual connection settings: version 0x46, counter 1, flags 0x01 (direct, no proxy server).
+            const string connections = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Internet Settings\Connections";
+            using (var key = Registry.LocalMachine.CreateSubKey(connections))
+            {
+                key.SetValue("DefaultConnectionSettings", new byte[] { 0x46, 0, 0, 0, 1, 0, 0, 0, 0x01, 0, 0, 0, 0, 0, 0, 0 });
+            }
+            ProxyDiagnosticResult proxy;
+            try
+            {
+                proxy = await diagnostics.RunProxyDiagnosticsAsync();
+            }
+            finally
+            {
+                Registry.LocalMachine.DeleteSubKey(connections);
+            }
 
             Assert.Null(proxy.ErrorMessage);
             Assert.False(proxy.SystemProxySettings.IsProxyEnabled);
             Assert.False(proxy.InternetOptionsProxy.IsEnabled);
+            Assert.False(proxy.RegistryProxySettings.WinHttpProxyConfigured);
             Assert.True(proxy.ProxyConnectivityTests.Single(t => t.TestName == "Direct Connection").Success);
         }
 
@@ -78,7 +95,7 @@ namespace SyvoNex.Tests
             ProxyDiagnosticResult proxy;
             try
             {
-                WebRequest.DefaultWebProxy = new WebProxy("http://203.0.113.1:80/");
+                WebRequest.DefaultWebProxy = new WebProxy("http://203.0.113.1:80/", true);
                 proxy = await diagnostics.RunProxyDiagnosticsAsync();
             }
             finally
@@ -88,6 +105,7 @@ namespace SyvoNex.Tests
 
             Assert.True(proxy.SystemProxySettings.IsProxyEnabled);
             Assert.Equal("http://203.0.113.1/", proxy.SystemProxySettings.ProxyAddress);
+            Assert.Equal("Local addresses bypassed", proxy.SystemProxySettings.BypassList);
             Assert.True(proxy.ProxyConnectivityTests.Single(t => t.TestName == "System Proxy Connection").Success);
         }
 
