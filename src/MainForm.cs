@@ -572,7 +572,7 @@ namespace SyvoNex
             try
             {
                 _logger.LogInfo("Starting TCP ping diagnostics...");
-                var tcpResults = await _tcpPingService.TcpPingConfiguredTargetsAsync();
+                var tcpResults = await _tcpPingService.TcpPingConfiguredTargetsAsync(_cancellationTokenSource.Token);
                 
                 _logger.LogInfo("=== TCP PING RESULTS ===");
                 foreach (var result in tcpResults)
@@ -616,7 +616,7 @@ namespace SyvoNex
             try
             {
                 _logger.LogInfo("Starting STUN analysis...");
-                var stunResult = await _stunService.PerformStunAnalysisAsync();
+                var stunResult = await _stunService.PerformStunAnalysisAsync(_cancellationTokenSource.Token);
                 
                 _logger.LogInfo("=== STUN ANALYSIS RESULTS ===");
                 _logger.LogInfo($"Public IP Address: {stunResult.PublicIpAddress}");
@@ -666,7 +666,7 @@ namespace SyvoNex
             try
             {
                 _logger.LogInfo("Starting MTU analysis...");
-                var mtuResult = await _mtuService.PerformMtuAnalysisAsync();
+                var mtuResult = await _mtuService.PerformMtuAnalysisAsync(_cancellationTokenSource.Token);
                 
                 _logger.LogInfo("=== MTU ANALYSIS RESULTS ===");
                 _logger.LogInfo($"Optimal MTU: {mtuResult.OptimalMtu}");

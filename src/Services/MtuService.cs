@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.NetworkInformation;
+using System.Threading;
 using System.Threading.Tasks;
 using SyvoNex.Configuration;
 
@@ -18,7 +19,7 @@ namespace SyvoNex.Services
             _logger = Logger.Instance;
         }
 
-        public async Task<MtuResult> PerformMtuAnalysisAsync()
+        public async Task<MtuResult> PerformMtuAnalysisAsync(CancellationToken cancellationToken = default)
         {
             _logger.LogInfo("Starting MTU analysis");
             
@@ -36,7 +37,7 @@ namespace SyvoNex.Services
                 // Test MTU for each interface
                 foreach (var iface in result.NetworkInterfaces)
                 {
-                    var mtuResult = await TestMtuForInterfaceAsync(iface);
+                    var mtuResult = await TestMtuForInterfaceAsync(iface, cancellationToken);
                     result.MtuTests.Add(mtuResult);
                 }
 
@@ -47,7 +48,7 @@ namespace SyvoNex.Services
                 result.EndTime = DateTime.Now;
                 _logger.LogSuccess($"MTU analysis completed - Optimal MTU: {result.OptimalMtu}");
             }
-            catch (Exception ex)
+            catch (Exception ex) when (!(ex is OperationCanceledException))
             {
                 result.Success = false;
                 result.ErrorMessage = ex.Message;
@@ -58,7 +59,7 @@ namespace SyvoNex.Services
             return result;
         }
 
-        private async Task<MtuTestResult> TestMtuForInterfaceAsync(NetworkInterfaceInfo iface)
+        private async Task<MtuTestResult> TestMtuForInterfaceAsync(NetworkInterfaceInfo iface, CancellationToken cancellationToken)
         {
             var result = new MtuTestResult
             {
@@ -93,6 +94,7 @@ namespace SyvoNex.Services
                 
                 foreach (var mtu in mtuSizes)
                 {
+                    cancellationToken.ThrowIfCancellationRequested();
                     bool mtuWorks = true;
                     
                     foreach (var target in testTargets)
@@ -126,7 +128,7 @@ namespace SyvoNex.Services
                 result.TestTargets = testTargets;
                 _logger.LogSuccess($"MTU test for {iface.Name} completed - Max working: {workingMtu}, First failing: {failedMtu}");
             }
-            catch (Exception ex)
+            catch (Exception ex) when (!(ex is OperationCanceledException))
             {
                 result.Success = false;
                 result.ErrorMessage = ex.Message;

@@ -68,7 +68,7 @@ namespace SyvoNex.Services
                         _logger.LogInfo("===========================================");
                         _logger.LogInfo("           PING SERVICE STARTING");
                         _logger.LogInfo("===========================================");
-                        result.PingResults = await _pingService.PingAllConfiguredHostsAsync();
+                        result.PingResults = await _pingService.PingAllConfiguredHostsAsync(cancellationToken);
                         _logger.LogInfo("===========================================");
                         _logger.LogInfo("           PING SERVICE COMPLETED");
                         _logger.LogInfo("===========================================");
@@ -158,7 +158,7 @@ namespace SyvoNex.Services
                         _logger.LogInfo("===========================================");
                         _logger.LogInfo("         TCP PING SERVICE STARTING");
                         _logger.LogInfo("===========================================");
-                        result.TcpPingResults = await _tcpPingService.TcpPingConfiguredTargetsAsync();
+                        result.TcpPingResults = await _tcpPingService.TcpPingConfiguredTargetsAsync(cancellationToken);
                         _logger.LogInfo("===========================================");
                         _logger.LogInfo("         TCP PING SERVICE COMPLETED");
                         _logger.LogInfo("===========================================");
@@ -169,7 +169,7 @@ namespace SyvoNex.Services
                         _logger.LogInfo("===========================================");
                         _logger.LogInfo("           STUN SERVICE STARTING");
                         _logger.LogInfo("===========================================");
-                        result.StunResults = await _stunService.PerformStunAnalysisAsync();
+                        result.StunResults = await _stunService.PerformStunAnalysisAsync(cancellationToken);
                         _logger.LogInfo("===========================================");
                         _logger.LogInfo("           STUN SERVICE COMPLETED");
                         _logger.LogInfo("===========================================");
@@ -180,7 +180,7 @@ namespace SyvoNex.Services
                         _logger.LogInfo("===========================================");
                         _logger.LogInfo("            MTU SERVICE STARTING");
                         _logger.LogInfo("===========================================");
-                        result.MtuResults = await _mtuService.PerformMtuAnalysisAsync();
+                        result.MtuResults = await _mtuService.PerformMtuAnalysisAsync(cancellationToken);
                         _logger.LogInfo("===========================================");
                         _logger.LogInfo("            MTU SERVICE COMPLETED");
                         _logger.LogInfo("===========================================");
@@ -221,7 +221,7 @@ namespace SyvoNex.Services
         public async Task<PingResult[]> RunPingDiagnosticsAsync(CancellationToken cancellationToken = default)
         {
             _logger.LogInfo("Running ping diagnostics");
-            return await _pingService.PingAllConfiguredHostsAsync();
+            return await _pingService.PingAllConfiguredHostsAsync(cancellationToken);
         }
 
         /// <summary>

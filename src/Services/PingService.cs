@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using System.Threading.Tasks;
 using SyvoNex.Configuration;
 using System.Net.NetworkInformation;
@@ -81,7 +82,7 @@ namespace SyvoNex.Services
         /// Perform ping tests to all configured hosts.
         /// </summary>
         /// <returns>Array of ping test results.</returns>
-        public async Task<PingResult[]> PingAllConfiguredHostsAsync()
+        public async Task<PingResult[]> PingAllConfiguredHostsAsync(CancellationToken cancellationToken = default)
         {
             _logger.LogInfo($"Starting ping tests to {_config.PingHosts.Length} configured hosts");
 
@@ -89,6 +90,7 @@ namespace SyvoNex.Services
 
             for (int i = 0; i < _config.PingHosts.Length; i++)
             {
+                cancellationToken.ThrowIfCancellationRequested();
                 results[i] = await PingHostAsync(_config.PingHosts[i]);
             }
 

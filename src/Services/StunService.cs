@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading;
 using System.Threading.Tasks;
 using SyvoNex.Configuration;
 
@@ -41,7 +42,7 @@ namespace SyvoNex.Services
             _logger = Logger.Instance;
         }
 
-        public async Task<StunResult> PerformStunAnalysisAsync()
+        public async Task<StunResult> PerformStunAnalysisAsync(CancellationToken cancellationToken = default)
         {
             _logger.LogInfo("Starting STUN analysis for public IP and NAT detection");
             
@@ -56,7 +57,7 @@ namespace SyvoNex.Services
                 result.LocalAddresses = GetLocalAddresses();
                 
                 // Test multiple STUN servers
-                result.StunTests = await TestStunServersAsync();
+                result.StunTests = await TestStunServersAsync(cancellationToken);
                 
                 // Determine NAT type
                 result.NatType = AnalyzeNatType(result.StunTests);
@@ -70,7 +71,7 @@ namespace SyvoNex.Services
                 
                 _logger.LogSuccess($"STUN analysis completed - Public IP: {result.PublicIpAddress}, NAT Type: {result.NatType}");
             }
-            catch (Exception ex)
+            catch (Exception ex) when (!(ex is OperationCanceledException))
             {
                 result.Success = false;
                 result.ErrorMessage = ex.Message;
@@ -81,12 +82,13 @@ namespace SyvoNex.Services
             return result;
         }
 
-        private async Task<List<StunTestResult>> TestStunServersAsync()
+        private async Task<List<StunTestResult>> TestStunServersAsync(CancellationToken cancellationToken)
         {
             var results = new List<StunTestResult>();
 
             foreach (var server in _stunServers)
             {
+                cancellationToken.ThrowIfCancellationRequested();
                 try
                 {
                     var testResult = await TestStunServerAsync(server);

@@ -62,7 +62,7 @@ namespace SyvoNex.Services
                     }
 
                     // Small delay between hops
-                    await Task.Delay(TimeSpan.FromMilliseconds(100));
+                    await Task.Delay(TimeSpan.FromMilliseconds(100), cancellationToken);
                 }
 
                 var result = new TraceRouteResult
@@ -84,7 +84,7 @@ namespace SyvoNex.Services
 
                 return result;
             }
-            catch (Exception ex)
+            catch (Exception ex) when (!(ex is OperationCanceledException))
             {
                 _logger.LogError($"Traceroute to {hostname} failed with exception: {ex.Message}");
                 

@@ -1,6 +1,7 @@
 using System;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading;
 using System.Threading.Tasks;
 using SyvoNex.Configuration;
 
@@ -102,7 +103,7 @@ namespace SyvoNex.Services
         /// <summary>
         /// TCP Ping all configured targets
         /// </summary>
-        public async Task<TcpPingResult[]> TcpPingConfiguredTargetsAsync()
+        public async Task<TcpPingResult[]> TcpPingConfiguredTargetsAsync(CancellationToken cancellationToken = default)
         {
             if (_config.TcpPingTargets == null || _config.TcpPingTargets.Length == 0)
             {
@@ -115,6 +116,7 @@ namespace SyvoNex.Services
 
             foreach (var target in _config.TcpPingTargets)
             {
+                cancellationToken.ThrowIfCancellationRequested();
                 try
                 {
                     var parts = target.Split(':');
