@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using SyvoNex.Configuration;
@@ -54,7 +55,7 @@ namespace SyvoNex.Services
                     if (hop.Success && hop.Address != null)
                     {
                         if (hop.Address.Equals(hostname, StringComparison.OrdinalIgnoreCase) ||
-                            hop.Address.Equals(await ResolveHostnameAsync(hostname)))
+                            (await ResolveHostnameAsync(hostname)).Contains(hop.Address))
                         {
                             destinationReached = true;
                             _logger.LogSuccess($"Traceroute to {hostname} completed at hop {ttl}");
@@ -139,20 +140,20 @@ namespace SyvoNex.Services
         }
 
         /// <summary>
-        /// Resolve hostname to IP address.
+        /// Resolve hostname to its IP addresses.
         /// </summary>
         /// <param name="hostname">Hostname to resolve.</param>
-        /// <returns>IP address.</returns>
-        private async Task<string> ResolveHostnameAsync(string hostname)
+        /// <returns>IP addresses.</returns>
+        private async Task<string[]> ResolveHostnameAsync(string hostname)
         {
             try
             {
                 var addresses = await System.Net.Dns.GetHostAddressesAsync(hostname);
-                return addresses.Length > 0 ? addresses[0].ToString() : hostname;
+                return addresses.Length > 0 ? addresses.Select(a => a.ToString()).ToArray() : new[] { hostname };
             }
             catch
             {
-                return hostname;
+                return new[] { hostname };
             }
         }
 
