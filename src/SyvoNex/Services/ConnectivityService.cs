@@ -284,12 +284,19 @@ namespace SyvoNex.Services
                         };
 
                         // Test ping to gateway
-                        using (var ping = new Ping())
+                        try
                         {
-                            var reply = ping.Send(gateway.Address, 5000);
-                            test.PingSuccess = reply.Status == IPStatus.Success;
-                            test.PingTime = reply.RoundtripTime;
-                            test.PingStatus = reply.Status.ToString();
+                            using (var ping = new Ping())
+                            {
+                                var reply = ping.Send(gateway.Address, 5000);
+                                test.PingSuccess = reply.Status == IPStatus.Success;
+                                test.PingTime = reply.RoundtripTime;
+                                test.PingStatus = reply.Status.ToString();
+                            }
+                        }
+                        catch (Exception ex)
+                        {
+                            test.PingStatus = ex.Message;
                         }
 
                         // Test DNS resolution
