@@ -77,7 +77,10 @@ namespace SyvoNex
                             path.AddEllipse(4, 4, 24, 24); // Circular connector body
                             
                             graphics.FillPath(brush, path);
-                            graphics.DrawPath(new Pen(primaryColor, 1), path);
+                            using (var outlinePen = new Pen(primaryColor, 1))
+                            {
+                                graphics.DrawPath(outlinePen, path);
+                            }
                         }
 
                         // Draw concentric rings
@@ -89,7 +92,10 @@ namespace SyvoNex
                         }
 
                         // Draw center indicator
-                        graphics.FillEllipse(new SolidBrush(Color.White), 14, 14, 4, 4);
+                        using (var centerBrush = new SolidBrush(Color.White))
+                        {
+                            graphics.FillEllipse(centerBrush, 14, 14, 4, 4);
+                        }
 
                         // Draw connection lines on each side
                         using (var linePen = new Pen(Color.White, 1.5f))
@@ -101,10 +107,13 @@ namespace SyvoNex
                         }
 
                         // Draw connection status lights
-                        graphics.FillEllipse(new SolidBrush(accentColor), 14, 2, 4, 4);
-                        graphics.FillEllipse(new SolidBrush(accentColor), 14, 26, 4, 4);
-                        graphics.FillEllipse(new SolidBrush(accentColor), 2, 14, 4, 4);
-                        graphics.FillEllipse(new SolidBrush(accentColor), 26, 14, 4, 4);
+                        using (var accentBrush = new SolidBrush(accentColor))
+                        {
+                            graphics.FillEllipse(accentBrush, 14, 2, 4, 4);
+                            graphics.FillEllipse(accentBrush, 14, 26, 4, 4);
+                            graphics.FillEllipse(accentBrush, 2, 14, 4, 4);
+                            graphics.FillEllipse(accentBrush, 26, 14, 4, 4);
+                        }
 
                         // Add "K" letter in center for SyvoNex branding
                         using (var font = new Font("Arial", 8, FontStyle.Bold))
