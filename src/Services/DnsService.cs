@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.NetworkInformation;
+using System.Threading;
 using System.Threading.Tasks;
 using DnsClient;
 using SyvoNex.Configuration;
@@ -20,7 +21,7 @@ namespace SyvoNex.Services
             _logger = Logger.Instance;
         }
 
-        public async Task<DnsDiagnosticResult> PerformDnsDiagnosticsAsync()
+        public async Task<DnsDiagnosticResult> PerformDnsDiagnosticsAsync(CancellationToken cancellationToken = default)
         {
             _logger.LogInfo("Starting comprehensive DNS diagnostics");
             var result = new DnsDiagnosticResult();
@@ -34,14 +35,14 @@ namespace SyvoNex.Services
                 result.DomainMembership = await CheckDomainMembershipAsync();
                 
                 // Test DNS resolution
-                result.DnsResolutionTests = await TestDnsResolutionAsync();
+                result.DnsResolutionTests = await TestDnsResolutionAsync(cancellationToken);
                 
                 // Test reverse DNS
                 result.ReverseDnsTests = await TestReverseDnsAsync();
 
                 _logger.LogSuccess("DNS diagnostics completed successfully");
             }
-            catch (Exception ex)
+            catch (Exception ex) when (!(ex is OperationCanceledException))
             {
                 _logger.LogError($"DNS diagnostics failed: {ex.Message}");
                 result.ErrorMessage = ex.Message;
@@ -124,13 +125,14 @@ namespace SyvoNex.Services
             }
         }
 
-        private async Task<List<DnsResolutionTest>> TestDnsResolutionAsync()
+        private async Task<List<DnsResolutionTest>> TestDnsResolutionAsync(CancellationToken cancellationToken)
         {
             _logger.LogNetwork("DNS", "Testing DNS resolution with configured servers");
             var tests = new List<DnsResolutionTest>();
 
             foreach (var dnsServer in _config.DnsServers)
             {
+                cancellationToken.ThrowIfCancellationRequested();
                 try
                 {
                     var test = new DnsResolutionTest

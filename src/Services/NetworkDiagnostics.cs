@@ -90,7 +90,7 @@ namespace SyvoNex.Services
                         _logger.LogInfo("===========================================");
                         _logger.LogInfo("           DNS SERVICE STARTING");
                         _logger.LogInfo("===========================================");
-                        result.DnsResults = await _dnsService.PerformDnsDiagnosticsAsync();
+                        result.DnsResults = await _dnsService.PerformDnsDiagnosticsAsync(cancellationToken);
                         _logger.LogInfo("===========================================");
                         _logger.LogInfo("           DNS SERVICE COMPLETED");
                         _logger.LogInfo("===========================================");
@@ -243,7 +243,7 @@ namespace SyvoNex.Services
         public async Task<DnsDiagnosticResult> RunDnsDiagnosticsAsync(CancellationToken cancellationToken = default)
         {
             _logger.LogInfo("Running DNS diagnostics");
-            return await _dnsService.PerformDnsDiagnosticsAsync();
+            return await _dnsService.PerformDnsDiagnosticsAsync(cancellationToken);
         }
 
         /// <summary>
