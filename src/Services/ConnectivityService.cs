@@ -511,8 +511,8 @@ namespace SyvoNex.Services
         {
             try
             {
-                var hostEntry = Dns.GetHostAddresses("google.com");
-                return hostEntry.Length > 0;
+                var addresses = Dns.GetHostAddresses("google.com");
+                return addresses.Length > 0;
             }
             catch
             {
